@@ -311,9 +311,8 @@ public class BusWorking : MonoBehaviour {
 		warningText.SetActive(false);
 	}
 	IEnumerator disableAnim(Animator anim){
-		// ClipInfo Length is the number of clips, not a duration in seconds, so the delay equals
-		// the clip count.
-		yield return new WaitForSeconds (anim.GetCurrentAnimatorClipInfo (0).Length);
+		// Waits for the length of the current salute clip before ending the salute.
+		yield return new WaitForSeconds (anim.GetCurrentAnimatorStateInfo (0).length);
 		anim.SetBool ("salute",false);
 	}
 

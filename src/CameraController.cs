@@ -32,9 +32,8 @@ public class CameraController : MonoBehaviour {
 	bool rotatecam;
 	IEnumerator RotateCamAround(){
 		while (true) {
-			// Orbits the child around its own position, so it only spins in place, at 35 degrees
-			// per second.
-			campositions.transform.GetChild (0).transform.RotateAround (campositions.transform.GetChild (0).transform.position, Vector3.up, 35f * Time.deltaTime);
+			// Orbits the child around campositions, at 35 degrees per second.
+			campositions.transform.GetChild (0).transform.RotateAround (campositions.transform.position, Vector3.up, 35f * Time.deltaTime);
 			yield return null;
 		}
 	}
