@@ -63,7 +63,7 @@ public class Level {
 		bus.directionalLight = Make ("light");
 		bus.directionalLight.AddComponent<Animator> ();
 		bus.fuelBars = Make ("fuelpanel");
-		bus.fuelBars.AddComponent<Animator> ().length = 2;
+		bus.fuelBars.AddComponent<Animator> ().states ["open"] = 2;
 		bus.failedReason = Make ("failedreason").AddComponent<Text> ();
 		bus.parkingbar = Make ("parkingbar", null, false);
 		bus.parkingbar.AddComponent<Image> ();
@@ -143,7 +143,7 @@ public class Level {
 				var person = Make ("armedperson");
 				person.tag = "armedperson";
 				person.AddComponent<splineMove> ();
-				person.AddComponent<Animator> ().length = 2;
+				person.AddComponent<Animator> ().states ["isdead"] = 2;
 				bus.gameObject.SendMessage ("OnCollisionEnter", new Collision { gameObject = person });
 				break;
 			case "board":
@@ -193,7 +193,7 @@ public class Level {
 		if (tag == "checkpost")
 			Make ("barrier", zone).AddComponent<Animator> ();
 		if (tag == "checkpostarmy")
-			zone.AddComponent<Animator> ().length = 3;
+			zone.AddComponent<Animator> ().states ["salute"] = 3;
 		if (tag == "signal")
 			for (int i = 0; i < 3; i++)
 				Make ("signallight" + i, zone, i == 0);

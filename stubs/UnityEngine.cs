@@ -17,6 +17,7 @@ namespace UnityEngine {
 		public static TextWriter Out = Console.Out;
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour> ();
 		internal static List<Timer> timers = new List<Timer> ();
+		internal static List<Animator> animators = new List<Animator> ();
 
 		public static void Print (string line) {
 			Out.WriteLine ("[" + Time.time.ToString ("F2") + "] " + line);
@@ -28,6 +29,7 @@ namespace UnityEngine {
 				Call (b, "OnDisable");
 			behaviours.Clear ();
 			timers.Clear ();
+			animators.Clear ();
 			Time.time = 0;
 			Time.timeScale = 1;
 		}
@@ -47,6 +49,8 @@ namespace UnityEngine {
 				}
 				foreach (var t in timers.ToArray ().Where (t => t.due <= Time.time))
 					t.Fire ();
+				foreach (var a in animators.Where (a => a.isActiveAndEnabled))
+					a.Update (Time.deltaTime);
 				foreach (var b in behaviours.ToArray ().Where (b => b.started && b.isActiveAndEnabled))
 					Call (b, "LateUpdate");
 			}
@@ -184,6 +188,8 @@ namespace UnityEngine {
 			components.Add (c);
 			if (c is MonoBehaviour)
 				Engine.behaviours.Add (c as MonoBehaviour);
+			if (c is Animator)
+				Engine.animators.Add (c as Animator);
 			return c;
 		}
 
@@ -305,10 +311,19 @@ namespace UnityEngine {
 		public float length;
 	}
 
+	/// <summary>
+	/// Each bool parameter set true can lead to a state of its own; the engine evaluates the
+	/// animator after each frame's scripts, which starts the transition, and the next state is the
+	/// current one fade seconds later.
+	/// </summary>
 	public class Animator : Behaviour {
-		/// <summary>The length in seconds of the current state's clip.</summary>
-		public float length = 1;
+		/// <summary>The length in seconds of the current state's clip, and of a transition.</summary>
+		public float length = 1, fade = 0.25f;
+		/// <summary>The clip length of the state that each parameter leads to.</summary>
+		public Dictionary<string, float> states = new Dictionary<string, float> ();
 		Dictionary<string, bool> bools = new Dictionary<string, bool> ();
+		float next, left;
+		bool asked;
 
 		public void SetBool (string name, bool value) {
 			bool old;
@@ -316,10 +331,31 @@ namespace UnityEngine {
 			if (old != value)
 				Engine.Print (gameObject.name + " " + name + " = " + value);
 			bools [name] = value;
+			if (value && !old && states.ContainsKey (name)) {
+				next = states [name];
+				asked = true;
+			}
+		}
+
+		public void Update (float deltaTime) {
+			left = asked ? fade : left - deltaTime;
+			asked = false;
+			if (left <= 0 && next > 0) {
+				length = next;
+				next = 0;
+			}
+		}
+
+		public bool IsInTransition (int layer) {
+			return left > 0;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layer) {
 			return new AnimatorStateInfo { length = length };
+		}
+
+		public AnimatorStateInfo GetNextAnimatorStateInfo (int layer) {
+			return new AnimatorStateInfo { length = IsInTransition (layer) ? next : 0 };
 		}
 	}
 
