@@ -193,12 +193,19 @@ public class BusWorking : MonoBehaviour {
 			StartCoroutine(delayFail(coll.gameObject.GetComponent<Animator>()));
 		}
 	}
+	/// <summary>
+	/// The clip length of the state that a parameter set this frame asks for: Update(0) starts the
+	/// transition, so it is the next state, or already the current one where the transition takes
+	/// no time.
+	/// </summary>
+	float NewStateLength(Animator anim){
+		anim.Update (0);
+		return (anim.IsInTransition (0) ? anim.GetNextAnimatorStateInfo (0) : anim.GetCurrentAnimatorStateInfo (0)).length;
+	}
 	IEnumerator delayFail(Animator anim){
 		// Waits for the length of the death clip before failing the level, so the animation can
-		// play out first. Update(0) starts the transition that isdead asked for, so the death
-		// state is the next one, or already the current one where the transition takes no time.
-		anim.Update (0);
-		yield return new WaitForSeconds ((anim.IsInTransition (0) ? anim.GetNextAnimatorStateInfo (0) : anim.GetCurrentAnimatorStateInfo (0)).length);
+		// play out first.
+		yield return new WaitForSeconds (NewStateLength (anim));
 		warningText.SetActive (false);
 		StartCoroutine (gamecond.gameFail ());
 	}
@@ -236,9 +243,7 @@ public class BusWorking : MonoBehaviour {
 			VehicleManager.vehicleManager.StopVehicle (true);
 			coll.gameObject.SetActive (false);
 			fuelBars.GetComponent<Animator> ().SetBool ("open", true);
-			// Update(0) starts the transition to the open state, so that state's length is read.
-			fuelBars.GetComponent<Animator> ().Update (0);
-			Invoke ("SetFuelBar", (fuelBars.GetComponent<Animator> ().IsInTransition (0) ? fuelBars.GetComponent<Animator> ().GetNextAnimatorStateInfo (0) : fuelBars.GetComponent<Animator> ().GetCurrentAnimatorStateInfo (0)).length);
+			Invoke ("SetFuelBar", NewStateLength (fuelBars.GetComponent<Animator> ()));
 		}
 		if (coll.gameObject.tag == "checkdirection") {
 			// A positive dot product means the train faces the same way as the marker; otherwise
@@ -315,10 +320,8 @@ public class BusWorking : MonoBehaviour {
 		warningText.SetActive(false);
 	}
 	IEnumerator disableAnim(Animator anim){
-		// Waits for the length of the salute clip before ending the salute; Update(0) starts the
-		// transition to it, as in delayFail.
-		anim.Update (0);
-		yield return new WaitForSeconds ((anim.IsInTransition (0) ? anim.GetNextAnimatorStateInfo (0) : anim.GetCurrentAnimatorStateInfo (0)).length);
+		// Waits for the length of the salute clip before ending the salute.
+		yield return new WaitForSeconds (NewStateLength (anim));
 		anim.SetBool ("salute",false);
 	}
 
