@@ -70,8 +70,8 @@ public class BusWorking : MonoBehaviour {
 	/// true opens the doors and detaches every passenger already inside; false plays the door sound
 	/// and closes them.
 	/// </summary>
-	void OpenDoor(bool temp){
-		if (temp) {
+	void OpenDoor(bool open){
+		if (open) {
 			doors.GetComponent<Animator> ().SetBool ("doorclose", false);
 			doors.GetComponent<Animator> ().SetBool ("dooropen", true);
 			Debug.Log("child count : "+passengers.transform.childCount);
