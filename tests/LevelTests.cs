@@ -33,7 +33,7 @@ public class LevelTests {
 		return Math.Acos (Vector3.Dot (a, b) / (a.magnitude * b.magnitude)) * 180 / Math.PI;
 	}
 
-	// The station issue.
+	// Stations and boarding.
 
 	[Fact]
 	public void TheThrottleDrivesAndTheBrakeHoldsTheTrain () {
@@ -82,7 +82,7 @@ public class LevelTests {
 		Assert.Contains ("completepanel shown", run);
 	}
 
-	// The track issue.
+	// Fuel pumps, track zones and hazards.
 
 	[Fact]
 	public void APumpRefillsTheFuelClockThatFailsTheLevelWhenEmpty () {
@@ -146,7 +146,7 @@ public class LevelTests {
 		Assert.Contains ("oncomingtrain at (0.0, 0.0, 25.0)", run);
 	}
 
-	// The camera issue.
+	// Cameras.
 
 	[Fact]
 	public void TheCameraButtonGoesThroughTheFourViews () {
