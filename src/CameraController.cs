@@ -25,15 +25,15 @@ public class CameraController : MonoBehaviour {
 		campositions=obj.transform.GetChild(0).GetChild(0).FindChild("campos").gameObject;
 		camAngle = campositions.transform.childCount;
 		smooth.LookAt = campositions.transform;
-		smooth.MoveTo = campositions.transform.GetChild (0).transform;
-		smooth.RollTo = campositions.transform.GetChild (0).transform;
+		smooth.MoveTo = campositions.transform.GetChild (0);
+		smooth.RollTo = campositions.transform.GetChild (0);
 	}
 
 	bool rotatecam;
 	IEnumerator RotateCamAround(){
 		while (true) {
 			// Orbits the child around campositions, at 35 degrees per second.
-			campositions.transform.GetChild (0).transform.RotateAround (campositions.transform.position, Vector3.up, 35f * Time.deltaTime);
+			campositions.transform.GetChild (0).RotateAround (campositions.transform.position, Vector3.up, 35f * Time.deltaTime);
 			yield return null;
 		}
 	}
@@ -59,7 +59,7 @@ public class CameraController : MonoBehaviour {
 		if (camnum == 1) {
 			smooth.gameObject.SetActive (false);
 			campositions.transform.GetChild (3).gameObject.SetActive (false);
-			campositions.transform.GetChild (camnum).gameObject.SetActive (true);;
+			campositions.transform.GetChild (camnum).gameObject.SetActive (true);
 		} else if(camnum==3){
 			smooth.gameObject.SetActive (false);
 			campositions.transform.GetChild (3).gameObject.SetActive (true);
@@ -68,8 +68,8 @@ public class CameraController : MonoBehaviour {
 			smooth.gameObject.SetActive (true);
 			campositions.transform.GetChild (1).gameObject.SetActive (false);
 			campositions.transform.GetChild (3).gameObject.SetActive (false);
-			smooth.MoveTo = campositions.transform.GetChild (camnum).transform;
-			smooth.RollTo = campositions.transform.GetChild (camnum).transform;
+			smooth.MoveTo = campositions.transform.GetChild (camnum);
+			smooth.RollTo = campositions.transform.GetChild (camnum);
 		}
 	}
 	public void SetDoorCam(){
@@ -98,8 +98,8 @@ public class CameraController : MonoBehaviour {
 			smooth.gameObject.SetActive (true);
 			campositions.transform.GetChild (1).gameObject.SetActive (false);
 			campositions.transform.GetChild (3).gameObject.SetActive (false);
-			smooth.MoveTo = campositions.transform.GetChild (camnum).transform;
-			smooth.RollTo = campositions.transform.GetChild (camnum).transform;
+			smooth.MoveTo = campositions.transform.GetChild (camnum);
+			smooth.RollTo = campositions.transform.GetChild (camnum);
 		}else if(camnum==3){
 			// Index 3 hands the camera to CamaraJugador and shows the extra button; every other
 			// index uses ChaseCam.
@@ -115,8 +115,8 @@ public class CameraController : MonoBehaviour {
 			smooth.gameObject.SetActive (true);
 			campositions.transform.GetChild (1).gameObject.SetActive (false);
 			campositions.transform.GetChild (3).gameObject.SetActive (false);
-			smooth.MoveTo = campositions.transform.GetChild (camnum).transform;
-			smooth.RollTo = campositions.transform.GetChild (camnum).transform;
+			smooth.MoveTo = campositions.transform.GetChild (camnum);
+			smooth.RollTo = campositions.transform.GetChild (camnum);
 		}
 	}
 }
