@@ -5,6 +5,7 @@ using DG.Tweening;
 using UnityEngine.UI;
 using SWS;
 using FluffyUnderware.Curvy.Controllers;
+using FluffyUnderware.Curvy.Examples;
 /// <summary>
 /// Train controller for one level: reacts to trigger zones along the track, runs the station stop
 /// and boarding sequence, and ends the level on completion or failure.
@@ -45,7 +46,7 @@ public class BusWorking : MonoBehaviour {
 	public GameObject rainEffect,directionalLight;
 	public GameObject warningText;
 	SplineController splineSpeed;
-	public UnityEngine.UI.Text failedReason;
+	public Text failedReason;
 	bool checkPassengers;
 	bool passengerLoaded;
 	void Start () {
@@ -152,7 +153,7 @@ public class BusWorking : MonoBehaviour {
 			// VehicleManager.vNo, so each station needs one child group per vehicle index.
 			rand = Random.Range (3, stationPassengers.transform.GetChild(VehicleManager.vNo).childCount);
 			for (int a = 0; a < rand; a++) {
-				stationPassengers.transform.GetChild(VehicleManager.vNo).transform.GetChild (a).GetComponent<PassengerController> ().ActiveNow = true;
+				stationPassengers.transform.GetChild(VehicleManager.vNo).GetChild (a).GetComponent<PassengerController> ().ActiveNow = true;
 			}
 			busdoorbtn.SetActive(true);
 		}
@@ -281,7 +282,7 @@ public class BusWorking : MonoBehaviour {
 		}
 		if (coll.gameObject.tag == "stopwarning") {
 			coll.gameObject.tag="Untagged";
-			warningText.GetComponent<UnityEngine.UI.Text>().text="Stop At Green Area";
+			warningText.GetComponent<Text>().text="Stop At Green Area";
 			warningText.SetActive(true);
 			Invoke("WarningDisable",2f);
 		}
@@ -293,12 +294,12 @@ public class BusWorking : MonoBehaviour {
 		if (coll.gameObject.tag == "activetrain") {
 			coll.gameObject.tag="Untagged";
 			// TrainManager sits three parents above the trigger collider.
-			coll.transform.parent.transform.parent.transform.parent.GetComponent<FluffyUnderware.Curvy.Examples.TrainManager>().enabled=true;
-			coll.transform.parent.transform.parent.transform.parent.GetComponent<FluffyUnderware.Curvy.Examples.TrainManager>().Speed=25f;
+			coll.transform.parent.parent.parent.GetComponent<TrainManager>().enabled=true;
+			coll.transform.parent.parent.parent.GetComponent<TrainManager>().Speed=25f;
 		}
 		if (coll.gameObject.tag == "signal") {
 			coll.gameObject.tag="Untagged";
-			warningText.GetComponent<UnityEngine.UI.Text>().text="Cross Ahead Follow Signals";
+			warningText.GetComponent<Text>().text="Cross Ahead Follow Signals";
 			warningText.SetActive(true);
 			Invoke("WarningDisable",2f);
 			StartCoroutine(SignalActive(coll.gameObject));
